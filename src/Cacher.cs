@@ -85,7 +85,14 @@ namespace WallpaperCacher
 
         private void timer_Tick(object sender, EventArgs e)
         {
-            CacheWallpapers();
+            try
+            {
+                CacheWallpapers();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("An error occurred running the Wallpaper Cacher:\r\n" + ex.Message, "Wallpaper Cacher", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
         private void CacheWallpapers()
         {
@@ -125,9 +132,16 @@ namespace WallpaperCacher
         }
         private void menuItemCacheNow_Click(object sender, EventArgs e)
         {
-            CacheWallpapers();
+            try
+            {
+                CacheWallpapers();
 
-            MessageBox.Show("Successfully cached wallpapers.", "Wallpaper Cacher", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show("Successfully cached wallpapers.", "Wallpaper Cacher", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("An error occurred running the Wallpaper Cacher:\r\n" + ex.Message, "Wallpaper Cacher", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
         private void menuItemClose_Click(object sender, EventArgs e)
         {
